@@ -1,0 +1,10 @@
+namespace ConverterPC
+{
+    class UsbModel 
+    {
+
+     public int VID { get; set; }
+     public int PID { get; set; }
+
+    }
+}
