@@ -1,6 +1,5 @@
 using System;
 using System.Windows.Input;
-using ConverterPC.util; // Para usar RelayCommand
 
 namespace ConverterPC.viewmodels
 {

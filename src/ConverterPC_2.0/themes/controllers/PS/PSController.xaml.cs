@@ -1,9 +1,6 @@
 using ConverterPC.device;
-using ConverterPC.utils;
 using System.Windows;
 using System.Windows.Controls;
-using static ConverterPC.utils.SDLJoytickDevice;
-using static ConverterPC.utils.Constants;
 using System.Windows.Threading;
 
 namespace ConverterPC.themes.controllers.PS
