@@ -375,6 +375,8 @@ namespace ConverterPC.viewmodels
             set
             {
                 SetProperty(ref ltLockValue, value, "LTLockValue");
+                if (ConfigsCloneObject != null)
+                    ConfigsCloneObject.LTLock = value;
             }
         }
 
@@ -385,6 +387,8 @@ namespace ConverterPC.viewmodels
             set
             {
                 SetProperty(ref rtLockValue, value, "RTLockValue");
+                if (ConfigsCloneObject != null)
+                    ConfigsCloneObject.RTLock = value;
             }
         }
 
