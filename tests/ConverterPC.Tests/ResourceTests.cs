@@ -1,6 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Resources;
@@ -56,6 +57,28 @@ namespace ConverterPC.Tests
 
             Assert.True(keyImages.Count() > 100);
             Assert.Empty(missing);
+        }
+
+        [Fact]
+        public void FactorySettingsAreWhatANewConverterHolds()
+        {
+            byte[] sample;
+            string name = Program.GetName().Name + ".g.resources";
+            using (ResourceReader reader = new ResourceReader(Program.GetManifestResourceStream(name)))
+            using (MemoryStream copy = new MemoryStream())
+            {
+                ((Stream)reader.Cast<DictionaryEntry>().Single(entry => (string)entry.Key == "sample").Value).CopyTo(copy);
+                sample = copy.ToArray();
+            }
+
+            using (UsbApi usb = new UsbApi())
+            {
+                string path = usb.GetDevice(0x0C12, 0x0E33);
+                int packNo = 0;
+                Commands.SyncPackNo(usb, path, ref packNo);
+
+                Assert.Equal(Commands.ReadData(usb, path, ref packNo), sample);
+            }
         }
 
         [Theory]
