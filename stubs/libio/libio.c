@@ -113,6 +113,12 @@ static void reply_info(usb_t *usb, const uint8_t *request)
     put_u32(reply + 46, 0);           /* every function enabled */
 }
 
+/* bytes of the transfer in the next packet */
+static int next_length(const usb_t *usb)
+{
+    return usb->total - usb->done < DATA_PER_PACKET ? usb->total - usb->done : DATA_PER_PACKET;
+}
+
 static void on_data(usb_t *usb, const uint8_t *request)
 {
     if (usb->transfer == READING)
@@ -123,13 +129,13 @@ static void on_data(usb_t *usb, const uint8_t *request)
             return;
         }
         uint8_t *reply = begin_reply(usb, request);
-        int length = usb->total - usb->done < DATA_PER_PACKET ? usb->total - usb->done : DATA_PER_PACKET;
+        int length = next_length(usb);
         memcpy(reply + DATA_OFFSET, usb->settings + usb->done, length);
         usb->done += length;
     }
     else if (usb->transfer == WRITING)
     {
-        int length = usb->total - usb->done < DATA_PER_PACKET ? usb->total - usb->done : DATA_PER_PACKET;
+        int length = next_length(usb);
         memcpy(usb->incoming + usb->done, request + DATA_OFFSET, length);
         usb->done += length;
         reply_checksum(usb, request);

@@ -17,12 +17,16 @@ namespace ConverterPC.Tests
         private static readonly Assembly Program = typeof(Commands).Assembly;
 
         /// <summary>
-        /// The names in the assembly's .g.resources, where WPF finds what pack URIs name
+        /// The assembly's .g.resources, where WPF finds what pack URIs name
         /// </summary>
+        private static ResourceReader OpenPackResources()
+        {
+            return new ResourceReader(Program.GetManifestResourceStream(Program.GetName().Name + ".g.resources"));
+        }
+
         private static HashSet<string> PackResources()
         {
-            string name = Program.GetName().Name + ".g.resources";
-            using (ResourceReader reader = new ResourceReader(Program.GetManifestResourceStream(name)))
+            using (ResourceReader reader = OpenPackResources())
             {
                 return new HashSet<string>(reader.Cast<DictionaryEntry>().Select(entry => (string)entry.Key));
             }
@@ -63,8 +67,7 @@ namespace ConverterPC.Tests
         public void FactorySettingsAreWhatANewConverterHolds()
         {
             byte[] sample;
-            string name = Program.GetName().Name + ".g.resources";
-            using (ResourceReader reader = new ResourceReader(Program.GetManifestResourceStream(name)))
+            using (ResourceReader reader = OpenPackResources())
             using (MemoryStream copy = new MemoryStream())
             {
                 ((Stream)reader.Cast<DictionaryEntry>().Single(entry => (string)entry.Key == "sample").Value).CopyTo(copy);
