@@ -104,5 +104,19 @@ namespace ConverterPC.Tests
 
             Assert.Empty(untranslated);
         }
+
+        [Fact]
+        public void TextsShowAsWritten()
+        {
+            foreach (string cultureName in new[] { "en-US", "zh-TW", "ja-JP", "ko-KR" })
+            {
+                CultureInfo culture = new CultureInfo(cultureName);
+                // FileListViewModel.DeleteFile puts the name beside the text itself
+                Assert.DoesNotContain("{0}", Properties.Resources.ResourceManager.GetString("Tip_DeleteFile", culture));
+                // tooltips and message boxes show plain text, not XAML
+                Assert.DoesNotContain(Properties.Resources.ResourceManager.GetResourceSet(culture, true, true).Cast<DictionaryEntry>(),
+                    entry => entry.Value is string text && text.Contains("<LineBreak"));
+            }
+        }
     }
 }

@@ -854,7 +854,7 @@ namespace ConverterPC.pages
             }
             else
             {
-                var turboItem = settingVm.TurboItemCollection.FirstOrDefault(x => x.KeyValue == (uint)e.key);
+                var turboItem = settingVm.TurboItemCollection?.FirstOrDefault(x => x.KeyValue == (uint)e.key);
                 if (turboItem != null)
                 {
                     turboSettings.SliderSpeed.Value = 10;

@@ -929,7 +929,7 @@ namespace ConverterPC.viewmodels
             {
                 return new RelayCommand(param =>
                 {
-                    if (runReceiveTimer != null)
+                    if (IsTestStick)
                     {
                         var confirm = MessageBox.Show("The gamepad test is running. Do you need to end it?",
                             Resources.Title, MessageBoxButton.YesNo);
@@ -1336,6 +1336,10 @@ namespace ConverterPC.viewmodels
                     macroItem.EditMacro = (macro) => { EditMacroItem(macro); };
 
                     macroItem.DeleteMacro = (macro) => { DeleteMacroItem(macro); };
+
+                    macroItem.MoveUp = (macro) => { MacroMoveUp(macro); };
+
+                    macroItem.MoveDown = (macro) => { MacroMoveDown(macro); };
 
                     ConfigsCloneObject.Macro.Add(macroItem);
                     MacroItemCollection.Add(macroItem);
@@ -2015,7 +2019,7 @@ namespace ConverterPC.viewmodels
 
         public void IsTestingSitckConfirm()
         {
-            if (runReceiveTimer != null)
+            if (IsTestStick)
             {
                 EndTestStickCommand.Execute(null);
             }
@@ -2023,7 +2027,7 @@ namespace ConverterPC.viewmodels
 
         public bool EndMode()
         {
-            if (runReceiveTimer != null)
+            if (IsTestStick)
             {
                 EndTestStickCommand.Execute(null);
             }
