@@ -24,7 +24,6 @@
 #define CMD_END_MODE 0xA7
 #define CMD_READ 0xA8
 #define CMD_WRITE 0xA9
-#define CMD_END_UPGRADE 0xAB
 
 #define ERROR_NONE 0
 #define ERROR_NOT_OPEN 1
@@ -36,6 +35,7 @@ enum transfer { IDLE, READING, WRITING };
 
 typedef struct
 {
+    int gone; /* left configuration mode: seen as unplugged */
     int open;
     int live;
     uint32_t error;
@@ -170,8 +170,7 @@ void DisposeInstance(void *handle)
 
 const char *GetDevice(void *handle, int vid, int pid)
 {
-    (void)handle;
-    return vid == CONVERTER_VID && pid == CONVERTER_PID ? DEVICE_PATH : NULL;
+    return !((usb_t *)handle)->gone && vid == CONVERTER_VID && pid == CONVERTER_PID ? DEVICE_PATH : NULL;
 }
 
 /* path arrives as UTF-16 */
@@ -179,7 +178,7 @@ int Open(void *handle, const uint16_t *path)
 {
     usb_t *usb = handle;
     size_t i = 0;
-    if (path == NULL)
+    if (path == NULL || usb->gone)
     {
         return 0;
     }
@@ -246,7 +245,8 @@ int Write(void *handle, const uint8_t *data, int length)
             usb->live = 0;
             break;
         case CMD_END_MODE:
-        case CMD_END_UPGRADE:
+            usb->gone = 1;
+            break;
         default: /* no reply */
             break;
     }

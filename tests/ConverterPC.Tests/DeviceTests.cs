@@ -90,13 +90,13 @@ namespace ConverterPC.Tests
         }
 
         [Fact]
-        public void ModeAndUpgradeEnd()
+        public void EndModeLeavesTheConverterUnplugged()
         {
             int packNo = 0;
             Commands.SyncPackNo(usb, path, ref packNo);
 
             Assert.True(Commands.EndMode(usb, path, ref packNo));
-            Assert.True(Commands.EndUpgrade(usb, path, packNo));
+            Assert.Null(usb.GetDevice(VID, PID));
         }
     }
 }

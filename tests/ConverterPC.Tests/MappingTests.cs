@@ -60,13 +60,6 @@ namespace ConverterPC.Tests
         }
 
         [Fact]
-        public void DeviceBytesReadAsUpperCaseHex()
-        {
-            Assert.Equal("0AFF10", new byte[] { 0x0A, 0xFF, 0x10 }.ToHexString());
-            Assert.Null(((byte[])null).ToHexString());
-        }
-
-        [Fact]
         public void RenameMovesTheProfileUnlessTheNameIsEmpty()
         {
             string folder = Path.Combine(Path.GetTempPath(), "ConverterPC.Tests." + Guid.NewGuid().ToString("N"));

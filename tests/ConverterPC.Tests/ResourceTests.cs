@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
-using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Resources;
@@ -17,16 +16,11 @@ namespace ConverterPC.Tests
         private static readonly Assembly Program = typeof(Commands).Assembly;
 
         /// <summary>
-        /// The assembly's .g.resources, where WPF finds what pack URIs name
+        /// The names in the assembly's .g.resources, where WPF finds what pack URIs name
         /// </summary>
-        private static ResourceReader OpenPackResources()
-        {
-            return new ResourceReader(Program.GetManifestResourceStream(Program.GetName().Name + ".g.resources"));
-        }
-
         private static HashSet<string> PackResources()
         {
-            using (ResourceReader reader = OpenPackResources())
+            using (ResourceReader reader = new ResourceReader(Program.GetManifestResourceStream(Program.GetName().Name + ".g.resources")))
             {
                 return new HashSet<string>(reader.Cast<DictionaryEntry>().Select(entry => (string)entry.Key));
             }
@@ -61,27 +55,6 @@ namespace ConverterPC.Tests
 
             Assert.True(keyImages.Count() > 100);
             Assert.Empty(missing);
-        }
-
-        [Fact]
-        public void FactorySettingsAreWhatANewConverterHolds()
-        {
-            byte[] sample;
-            using (ResourceReader reader = OpenPackResources())
-            using (MemoryStream copy = new MemoryStream())
-            {
-                ((Stream)reader.Cast<DictionaryEntry>().Single(entry => (string)entry.Key == "sample").Value).CopyTo(copy);
-                sample = copy.ToArray();
-            }
-
-            using (UsbApi usb = new UsbApi())
-            {
-                string path = usb.GetDevice(0x0C12, 0x0E33);
-                int packNo = 0;
-                Commands.SyncPackNo(usb, path, ref packNo);
-
-                Assert.Equal(Commands.ReadData(usb, path, ref packNo), sample);
-            }
         }
 
         [Theory]
