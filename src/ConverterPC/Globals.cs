@@ -41,7 +41,8 @@ namespace ConverterPC
             }
 
             string newPath = $"{App.PROFILES}/{newName}.xml";
-            if (File.Exists(newPath))
+            // a change of case only names the same file where names ignore case
+            if (File.Exists(newPath) && !string.Equals(oldName, newName, StringComparison.OrdinalIgnoreCase))
             {
                 ShowNameTaken(newName);
                 return false;

@@ -179,7 +179,7 @@ namespace ConverterPC.device
                 packNo++;
 
                 //统计包数据长度
-                packData = packData.Concat(rBuffer.SubArray(9, rBuffer.Length - 9)).ToArray();
+                packData = packData.Concat(rBuffer.SubArray(9, Math.Min(rBuffer.Length - 9, TotalLength - packData.Length))).ToArray();
                 ProgressRate?.Invoke((double)packData.Length / TotalLength * 100);
 
                 if (packData.Length == TotalLength)

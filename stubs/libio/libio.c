@@ -44,6 +44,7 @@ typedef struct
     enum transfer transfer;
     int total;
     int done;
+    int stored; /* length of the settings last written */
     uint8_t incoming[SETTINGS_LENGTH];
     uint8_t settings[SETTINGS_LENGTH];
 } usb_t;
@@ -142,6 +143,7 @@ static void on_data(usb_t *usb, const uint8_t *request)
         if (usb->done >= usb->total)
         {
             memcpy(usb->settings, usb->incoming, usb->total);
+            usb->stored = usb->total;
             usb->transfer = IDLE;
         }
     }
@@ -159,6 +161,7 @@ void *CreateInstance(void)
     if (usb != NULL)
     {
         factory_settings(usb->settings);
+        usb->stored = SETTINGS_LENGTH;
     }
     return usb;
 }
@@ -227,7 +230,7 @@ int Write(void *handle, const uint8_t *data, int length)
             break;
         case CMD_READ:
             usb->transfer = READING;
-            usb->total = SETTINGS_LENGTH;
+            usb->total = usb->stored;
             usb->done = 0;
             begin_reply(usb, request)[1] = CMD_READ;
             put_u32(usb->reply + 13, (uint32_t)usb->total);

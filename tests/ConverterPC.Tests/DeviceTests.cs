@@ -62,6 +62,15 @@ namespace ConverterPC.Tests
 
             Assert.Equal(settings, read);
             Assert.Equal(100, progress);
+
+            // a length that is no multiple of the 56 bytes a packet carries
+            byte[] shorter = settings.SubArray(0, 1000);
+            packNo = 0;
+            Commands.SyncPackNo(usb, path, ref packNo);
+            Assert.True(Commands.WriteData(usb, path, shorter, ref packNo));
+            packNo = 0;
+            Commands.SyncPackNo(usb, path, ref packNo);
+            Assert.Equal(shorter, Commands.ReadData(usb, path, ref packNo));
         }
 
         [Fact]

@@ -44,7 +44,7 @@ namespace ConverterPC.dialogs
             var task = System.Threading.Tasks.Task<byte[]>.Run(() => RunExportFromDeivce());
             await task;
             DataArray = task.Result;
-            this.DialogResult = true;
+            this.DialogResult = DataArray != null;
         }
 
         private byte[] RunExportFromDeivce()

@@ -569,6 +569,8 @@ namespace ConverterPC.viewmodels
                     }
                     else
                     {
+                        runReceiveTimer?.Dispose();
+                        runReceiveTimer = null;
                         MessageBox.Show("Disable Failed");
                     }
                 });
@@ -595,8 +597,8 @@ namespace ConverterPC.viewmodels
                 {
                     try
                     {
-                        ConfigsOriginalObject = ConfigsCloneObject;
                         SerializeClass.SerializeToXml("Profiles/" + ConfigName + ".xml", ConfigsCloneObject);
+                        ConfigsOriginalObject = SerializeClass.DeserializeFromXml<Configs>("Profiles/" + ConfigName + ".xml");
                         MessageBox.Show(Resources.Done, Resources.Title, MessageBoxButton.OK);
                     }
                     catch
@@ -694,7 +696,7 @@ namespace ConverterPC.viewmodels
                         }
                     }
                 }
-                else if (!value1.Equals(value2))
+                else if (!Equals(value1, value2))
                 {
                     isModified = true;
                     break;
@@ -878,6 +880,14 @@ namespace ConverterPC.viewmodels
                     macroItem.DeleteMacro = (macro) =>
                     {
                         DeleteMacroItem(macro);
+                    };
+                    macroItem.MoveUp = (macro) =>
+                    {
+                        MacroMoveUp(macro);
+                    };
+                    macroItem.MoveDown = (macro) =>
+                    {
+                        MacroMoveDown(macro);
                     };
                     ConfigsCloneObject.Macro.Add(macroItem);
                     MacroItemCollection.Add(macroItem);

@@ -733,8 +733,8 @@ namespace ConverterPC.pages
         {
             if (e.Key == Key.Return)
             { 
-                string oldName = settingVm.ConfigName.ToLower();
-                string newName = (sender as TextBox).Text.ToLower();              
+                string oldName = settingVm.ConfigName;
+                string newName = (sender as TextBox).Text;              
                 if (oldName == newName)
                 {
                     settingVm.IsRename = false;

@@ -801,6 +801,7 @@ namespace ConverterPC.viewmodels
                     if (enable)
                     {
                         cts = new CancellationTokenSource();
+                        CancellationToken token = cts.Token;
 
                         Task.Run(() =>
                         {
@@ -812,7 +813,7 @@ namespace ConverterPC.viewmodels
 
                             double totalIntervalMs = 0;
 
-                            while (!cts.Token.IsCancellationRequested)
+                            while (!token.IsCancellationRequested)
                             {
                                 buffer = Commands.ReadGamepadData(MainWindow.UsbApi,
                                     MainWindow.UsbDeviceIndexer[0]?.Path);
@@ -843,13 +844,13 @@ namespace ConverterPC.viewmodels
 
                             }
 
-                            Task.Delay(50);
+                            Task.Delay(50).Wait();
 
                             packNo = 0;
                             var disable = Commands.DisableGamepadDataRealTime(MainWindow.UsbApi,
                                 MainWindow.UsbDeviceIndexer[0].Path, ref packNo);
 
-                        }, cts.Token);
+                        }, token);
                     }
                 }
                 );
@@ -904,9 +905,9 @@ namespace ConverterPC.viewmodels
                 {
                     try
                     {
-                        ConfigsOriginalObject = ConfigsCloneObject;
-
                         SerializeClass.SerializeToXml(@"Profiles/" + ConfigName + ".xml", ConfigsCloneObject);
+
+                        ConfigsOriginalObject = SerializeClass.DeserializeFromXml<Configs>(@"Profiles/" + ConfigName + ".xml");
 
                         MessageBox.Show(Resources.Done, Resources.Title, MessageBoxButton.OK);
                     }
@@ -1012,6 +1013,8 @@ namespace ConverterPC.viewmodels
                     }
                     else
                     {
+                        runReceiveTimer?.Dispose();
+                        runReceiveTimer = null;
                         MessageBox.Show("Disable Failed");
                     }
                 }
@@ -1115,7 +1118,7 @@ namespace ConverterPC.viewmodels
                         }
                     }
                 }
-                else if (!object01.Equals(object02))
+                else if (!Equals(object01, object02))
                 {
                     IsConfigEqual = true;
                     break;

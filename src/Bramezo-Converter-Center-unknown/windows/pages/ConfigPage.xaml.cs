@@ -572,8 +572,8 @@ namespace ConverterPC.pages
         {
             if (e.Key == Key.Return)
             {
-                string configName = configVm.ConfigName.ToLower();
-                string textBoxValue = ((TextBox)sender).Text.ToLower();
+                string configName = configVm.ConfigName;
+                string textBoxValue = ((TextBox)sender).Text;
 
                 if (configName == textBoxValue)
                 {

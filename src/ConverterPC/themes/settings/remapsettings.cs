@@ -44,12 +44,12 @@ namespace ConverterPC.themes.settings
             "OnListSelected", RoutingStrategy.Bubble,
             typeof(EventHandler<RemapSettingListKeySelectedEventArgs>), typeof(RemapSettings));
 
-        private bool hasListSelectedDelegate = false; // 是否有设置的代码
+        private int listSelectedDelegateCount = 0; // 设置了几个处理代码
 
         public event EventHandler<RemapSettingListKeySelectedEventArgs> OnListSelected
         {
-            add { AddHandler(OnListSelectedEvent, value); hasListSelectedDelegate = true; }
-            remove { RemoveHandler(OnListSelectedEvent, value); hasListSelectedDelegate = false; }
+            add { AddHandler(OnListSelectedEvent, value); listSelectedDelegateCount++; }
+            remove { RemoveHandler(OnListSelectedEvent, value); listSelectedDelegateCount--; }
         }
 
         protected void RaiseListSelectedEvent(GamepadKeys Key, bool IsKeyClicked, List<KeyNameImage> Selected)
@@ -338,7 +338,7 @@ namespace ConverterPC.themes.settings
 
         private void ListKeyItems_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            if (!hasListSelectedDelegate)
+            if (listSelectedDelegateCount == 0)
             {
                 return;
             }

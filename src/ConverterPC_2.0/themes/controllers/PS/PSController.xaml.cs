@@ -127,7 +127,7 @@ namespace ConverterPC.themes.controllers.PS
         private void Right_StickUp_Click(object sender, RoutedEventArgs e)
         {
             SingleSelected(Right_StickUp, main);
-            DpadUpClick?.Invoke(GamepadKeys.KEY_R_STICK_UP, Right_StickUp.IsChecked);
+            RightStickUpClick?.Invoke(GamepadKeys.KEY_R_STICK_UP, Right_StickUp.IsChecked);
         }
 
         private void Right_StickDown_Click(object sender, RoutedEventArgs e)
