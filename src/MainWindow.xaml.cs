@@ -160,6 +160,10 @@ namespace ConverterPC
 
                 // show statement
                 this.ShowStatementWindow();
+                if (!Settings.Default.AcceptStatement)
+                {
+                    return;
+                }
 
                 // show insert tip
                 this.ShowInsertTipWindow();
@@ -169,8 +173,17 @@ namespace ConverterPC
                 // set cursor when the app is loading data
                 Cursor = Cursors.Wait;
 
-                // download and check device info from server
-                if (!this.DownloadDeviceInfo())
+                // download and check device info from server, a reply that can't be read or saved counting as none
+                bool downloaded;
+                try
+                {
+                    downloaded = this.DownloadDeviceInfo();
+                }
+                catch (Exception)
+                {
+                    downloaded = false;
+                }
+                if (!downloaded)
                 {
                     if (File.Exists(TempFolderPath + "\\" + TEMP_INFO_NAME))
                     {
@@ -720,7 +733,7 @@ namespace ConverterPC
                                 sw.Dispose();
                             }
 
-                            byte[] requestData = Encoding.Default.GetBytes(tmp_json);
+                            byte[] requestData = Encoding.UTF8.GetBytes(tmp_json);
 
                             WebRequest getTokenReq = WebRequest.Create($"{URL}{UPLOAD_DATA}");
                             getTokenReq.Method = "POST";
@@ -805,6 +818,11 @@ namespace ConverterPC
                             return;
                         }
 
+                        // as many parts as the four version bytes of the device
+                        while (verList.Count < 4)
+                        {
+                            verList.Add("0");
+                        }
                         verList = verList.Select((v) => v.PadLeft(3, '0')).ToList();
                         string valueText = string.Empty;
                         verList.ForEach((v) => { valueText += v; });
@@ -980,6 +998,7 @@ namespace ConverterPC
                             if (ip.Address.AddressFamily == AddressFamily.InterNetwork)
                             {
                                 NetworkCardList.Add(item);
+                                break;
                             }
                         }
                     }

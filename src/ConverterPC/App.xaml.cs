@@ -37,6 +37,7 @@ namespace ConverterPC {
                     }
                 }
                 Shutdown();
+                return;
             }
 
             if (OSVersion.GetRealOSVersion().Major >= 10) {

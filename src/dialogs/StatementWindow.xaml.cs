@@ -34,10 +34,10 @@ namespace ConverterPC.dialogs
                         resourceLocater = new System.Uri("pack://application:,,,/Bramezo Converter Center;component/statements/statement_zh-TW.rtf");
                         break;
                     case "ja-JP":
-                        resourceLocater = new System.Uri("pack://application:,,,/Bramezo Converter Center;component/statements/statement_zh-TW.rtf");
+                        resourceLocater = new System.Uri("pack://application:,,,/Bramezo Converter Center;component/statements/statement_ja-JP.rtf");
                         break;
                     case "ko-KR":
-                        resourceLocater = new System.Uri("pack://application:,,,/Bramezo Converter Center;component/statements/statement_zh-TW.rtf");
+                        resourceLocater = new System.Uri("pack://application:,,,/Bramezo Converter Center;component/statements/statement_ko-KR.rtf");
                         break;
                     default:
                         resourceLocater = new System.Uri("pack://application:,,,/Bramezo Converter Center;component/statements/statement_en-US.rtf");

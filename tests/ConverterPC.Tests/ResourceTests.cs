@@ -43,6 +43,8 @@ namespace ConverterPC.Tests
                 PackPrefix + "images/wingman_off.png",
                 PackPrefix + "statements/statement_en-US.rtf",
                 PackPrefix + "statements/statement_zh-TW.rtf",
+                PackPrefix + "statements/statement_ja-JP.rtf",
+                PackPrefix + "statements/statement_ko-KR.rtf",
                 PackPrefix + "Sample",
                 PackPrefix + "images/splash.png"
             };

@@ -112,6 +112,10 @@ namespace ConverterPC.viewmodels
                     {
                         MessageBox.Show(Resources.MsgText_4, Resources.Title, MessageBoxButton.OK);
                     }
+                    else if (File.Exists($"Profiles/{Path.GetFileName(openFileFialog.FileName)}"))
+                    {
+                        MessageBox.Show($"{Path.GetFileNameWithoutExtension(openFileFialog.FileName)} {Resources.MsgText_1}", Resources.Title, MessageBoxButton.OK);
+                    }
                     else
                     {
                         File.Copy(openFileFialog.FileName, $"Profiles/{Path.GetFileName(openFileFialog.FileName)}");
@@ -138,6 +142,7 @@ namespace ConverterPC.viewmodels
             {
                 FileInfo fileInfo = new FileInfo(path);
                 Configs configs = SerializeClass.DeserializeFromXml<Configs>(path);
+                if (configs == null) return;
 
                 ProfileList.Add(new FileItemModel()
                 {
@@ -216,7 +221,7 @@ namespace ConverterPC.viewmodels
             saveFileDialog.FileName = Path.GetFileNameWithoutExtension(path);
             if (saveFileDialog.ShowDialog() == false) return;
 
-            File.Copy(path, saveFileDialog.FileName);
+            File.Copy(path, saveFileDialog.FileName, true);
         }
 
         /// <summary>
@@ -262,7 +267,7 @@ namespace ConverterPC.viewmodels
         void ParseTRMFile(string path)
         {
             byte[] tarry = new byte[] { };
-            using (FileStream fsOpen = new FileStream(path, FileMode.Open))
+            using (FileStream fsOpen = new FileStream(path, FileMode.Open, FileAccess.Read))
             {
                 byte[] buffer = new byte[1024];
                 int num = 0;
