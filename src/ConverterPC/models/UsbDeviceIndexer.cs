@@ -13,12 +13,12 @@ namespace ConverterPC.models
         {
             get
             {
-                if (index < 0 || index > 0) return null;
+                if (index < 0 || index >= size) return null;
                 return deviceInfos[index];
             }
             set
             {
-                if (index >= 0 && index <= 0)
+                if (index >= 0 && index < size)
                 {
                     deviceInfos[index] = value;
                 }

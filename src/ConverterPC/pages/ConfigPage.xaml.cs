@@ -204,30 +204,30 @@ namespace ConverterPC.pages
             if (imgButton.Name == "IB_PS" || imgButton.Name == "IB_SW")
             {
                 var removeTurbos = configVm.TurboItemCollection?
-                        .Where(x => x.KeyValue == 262144u ||
-                                    x.KeyValue == 524288u ||
-                                    x.KeyValue == 1048576u ||
-                                    x.KeyValue == 2097152u);
+                        .Where(x => x.KeyValue == (uint)GamepadKeys.KEY_PADDLE1 ||
+                                    x.KeyValue == (uint)GamepadKeys.KEY_PADDLE2 ||
+                                    x.KeyValue == (uint)GamepadKeys.KEY_PADDLE3 ||
+                                    x.KeyValue == (uint)GamepadKeys.KEY_PADDLE4);
 
                 var removeRemaps = new List<RemapItem>();
                 if (configVm.RemapItemCollection is not null)
                 {
                     foreach (var remap in configVm.RemapItemCollection)
                     {
-                        if (remap.KeyValue == 262144u ||
-                            remap.KeyValue == 524288u ||
-                            remap.KeyValue == 1048576u ||
-                            remap.KeyValue == 2097152u)
+                        if (remap.KeyValue == (uint)GamepadKeys.KEY_PADDLE1 ||
+                            remap.KeyValue == (uint)GamepadKeys.KEY_PADDLE2 ||
+                            remap.KeyValue == (uint)GamepadKeys.KEY_PADDLE3 ||
+                            remap.KeyValue == (uint)GamepadKeys.KEY_PADDLE4)
                         {
                             removeRemaps.Add(remap);
                             continue;
                         }
 
                         var result = remap.RemapKeys.Where(
-                                                            y => y == 262144u ||
-                                                            y == 524288u ||
-                                                            y == 1048576u ||
-                                                            y == 2097152u);
+                                                            y => y == (uint)GamepadKeys.KEY_PADDLE1 ||
+                                                            y == (uint)GamepadKeys.KEY_PADDLE2 ||
+                                                            y == (uint)GamepadKeys.KEY_PADDLE3 ||
+                                                            y == (uint)GamepadKeys.KEY_PADDLE4);
                         if (result is not null && result.Count() != 0)
                             removeRemaps.Add(remap);
                     }

@@ -60,16 +60,16 @@ namespace ConverterPC.pages
 
         private List<uint> psUnsupportedKeys = new List<uint>()
         {
-            262144u,
-            524288u,
-            1048576u,
-            2097152u
+            (uint)GamepadKeys.KEY_PADDLE1,
+            (uint)GamepadKeys.KEY_PADDLE2,
+            (uint)GamepadKeys.KEY_PADDLE3,
+            (uint)GamepadKeys.KEY_PADDLE4
         };
 
         private List<uint> swUnsupportedKeys = new List<uint>()
         {
-            524288u,
-            2097152u
+            (uint)GamepadKeys.KEY_PADDLE2,
+            (uint)GamepadKeys.KEY_PADDLE4
         };
 
         public SettingPage()
