@@ -442,7 +442,8 @@ namespace ConverterPC.pages
                     switch (remapSettings.ControllerType)
                     {
                         case ControllerType.XB:
-                            var xb = (XB.XBController)controller;                            xb.main.Children.Cast<UIElement>().Where(x => x.GetType() == typeof(FunKeyButton)).Cast<FunKeyButton>().ToList().ForEach((y) =>
+                            var xb = (XB.XBController)controller;
+                            xb.main.Children.Cast<UIElement>().Where(x => x.GetType() == typeof(FunKeyButton)).Cast<FunKeyButton>().ToList().ForEach((y) =>
                             {
                                 y.IsChecked = obj.Contains((uint)y.Tag);
                             });
@@ -873,21 +874,22 @@ namespace ConverterPC.pages
             }
 
             turboSettings.SetLocalEvent(false);
-            var tubroItem = (TurboItem)dataGridRow.DataContext;
-            var txbBlockContainer = turboSettings.main.Children.Cast<UIElement>().ToList().FirstOrDefault(x => x.GetType().BaseType == typeof(BaseGamepad));
-            if (txbBlockContainer != null)
+            var turboItem = (TurboItem)dataGridRow.DataContext;
+            var controller = turboSettings.main.Children.Cast<UIElement>().ToList().FirstOrDefault(x => x.GetType().BaseType == typeof(BaseGamepad));
+            if (controller != null)
             {
                 switch (turboSettings.ControllerType)
                 {
                     case ControllerType.XB:
-                        var xb = (XB.XBController)txbBlockContainer;                        xb.main.Children.Cast<UIElement>().Where(x => x.GetType() == typeof(FunKeyButton)).Cast<FunKeyButton>().ToList().ForEach((y) =>
+                        var xb = (XB.XBController)controller;
+                        xb.main.Children.Cast<UIElement>().Where(x => x.GetType() == typeof(FunKeyButton)).Cast<FunKeyButton>().ToList().ForEach((y) =>
                         {
-                            if ((uint)(GamepadKeys)y.Tag == tubroItem.KeyValue)
+                            if ((uint)(GamepadKeys)y.Tag == turboItem.KeyValue)
                             {
                                 turboSettings.grid_speed.IsEnabled = true;
                                 y.IsChecked = true;
                                 turboSettings.chkEnabled.IsChecked = true;
-                                turboSettings.SliderSpeed.Value = tubroItem.Speed;
+                                turboSettings.SliderSpeed.Value = turboItem.Speed;
                             }
                             else
                             {
@@ -896,15 +898,15 @@ namespace ConverterPC.pages
                         });
                         break;
                     case ControllerType.PS:
-                        var ps = (PS.PSController)txbBlockContainer;
+                        var ps = (PS.PSController)controller;
                         ps.main.Children.Cast<UIElement>().Where(x => x.GetType() == typeof(FunKeyButton)).Cast<FunKeyButton>().ToList().ForEach((y) =>
                         {
-                            if ((uint)(GamepadKeys)y.Tag == tubroItem.KeyValue)
+                            if ((uint)(GamepadKeys)y.Tag == turboItem.KeyValue)
                             {
                                 turboSettings.grid_speed.IsEnabled = true;
                                 y.IsChecked = true;
                                 turboSettings.chkEnabled.IsChecked = true;
-                                turboSettings.SliderSpeed.Value = tubroItem.Speed;
+                                turboSettings.SliderSpeed.Value = turboItem.Speed;
                             }
                             else
                             {
@@ -913,15 +915,15 @@ namespace ConverterPC.pages
                         });
                         break;
                     case ControllerType.SW:
-                        var ns = (NS.NSController)txbBlockContainer;
+                        var ns = (NS.NSController)controller;
                         ns.main.Children.Cast<UIElement>().Where(x => x.GetType() == typeof(FunKeyButton)).Cast<FunKeyButton>().ToList().ForEach((y) =>
                         {
-                            if ((uint)(GamepadKeys)y.Tag == tubroItem.KeyValue)
+                            if ((uint)(GamepadKeys)y.Tag == turboItem.KeyValue)
                             {
                                 turboSettings.grid_speed.IsEnabled = true;
                                 y.IsChecked = true;
                                 turboSettings.chkEnabled.IsChecked = true;
-                                turboSettings.SliderSpeed.Value = tubroItem.Speed;
+                                turboSettings.SliderSpeed.Value = turboItem.Speed;
                             }
                             else
                             {
@@ -940,13 +942,14 @@ namespace ConverterPC.pages
         {
             turboSettings.chkEnabled.IsChecked = false;
             turboSettings.SliderSpeed.Value = 10;
-            var comtroller = turboSettings.main.Children.Cast<UIElement>().ToList().FirstOrDefault(x => x.GetType().BaseType == typeof(BaseGamepad));
-            if (comtroller != null)
+            var controller = turboSettings.main.Children.Cast<UIElement>().ToList().FirstOrDefault(x => x.GetType().BaseType == typeof(BaseGamepad));
+            if (controller != null)
             {
                 switch (turboSettings.ControllerType)
                 {
                     case ControllerType.XB:
-                        var xb = (XB.XBController)comtroller;                        xb.main.Children.Cast<UIElement>().Where(x => x.GetType() == typeof(FunKeyButton)).Cast<FunKeyButton>().ToList().ForEach((y) =>
+                        var xb = (XB.XBController)controller;
+                        xb.main.Children.Cast<UIElement>().Where(x => x.GetType() == typeof(FunKeyButton)).Cast<FunKeyButton>().ToList().ForEach((y) =>
                         {
                             if (y.IsChecked)
                             {
@@ -955,7 +958,7 @@ namespace ConverterPC.pages
                         });
                         break;
                     case ControllerType.PS:
-                        var ps = (PS.PSController)comtroller;
+                        var ps = (PS.PSController)controller;
                         ps.main.Children.Cast<UIElement>().Where(x => x.GetType() == typeof(FunKeyButton)).Cast<FunKeyButton>().ToList().ForEach((y) =>
                         {
                             if (y.IsChecked)
@@ -965,7 +968,7 @@ namespace ConverterPC.pages
                         });
                         break;
                     case ControllerType.SW:
-                        var ns = (NS.NSController)comtroller;
+                        var ns = (NS.NSController)controller;
                         ns.main.Children.Cast<UIElement>().Where(x => x.GetType() == typeof(FunKeyButton)).Cast<FunKeyButton>().ToList().ForEach((y) =>
                         {
                             if (y.IsChecked)
@@ -1056,13 +1059,14 @@ namespace ConverterPC.pages
         private void SettingVm_RemapClearAction()
         {
             remapSettings.listKeyItems.SelectedItems.Clear();
-            var comtroller = remapSettings.main.Children.Cast<UIElement>().ToList().FirstOrDefault(x => x.GetType().BaseType == typeof(BaseGamepad));
-            if (comtroller != null)
+            var controller = remapSettings.main.Children.Cast<UIElement>().ToList().FirstOrDefault(x => x.GetType().BaseType == typeof(BaseGamepad));
+            if (controller != null)
             {
                 switch (remapSettings.ControllerType)
                 {
                     case ControllerType.XB:
-                        var xb = (XB.XBController)comtroller;                        xb.main.Children.Cast<UIElement>().Where(x => x.GetType() == typeof(FunKeyButton)).Cast<FunKeyButton>().ToList().ForEach((y) =>
+                        var xb = (XB.XBController)controller;
+                        xb.main.Children.Cast<UIElement>().Where(x => x.GetType() == typeof(FunKeyButton)).Cast<FunKeyButton>().ToList().ForEach((y) =>
                         {
                             if (y.IsChecked)
                             {
@@ -1071,7 +1075,7 @@ namespace ConverterPC.pages
                         });
                         break;
                     case ControllerType.PS:
-                        var ps = (PS.PSController)comtroller;
+                        var ps = (PS.PSController)controller;
                         ps.main.Children.Cast<UIElement>().Where(x => x.GetType() == typeof(FunKeyButton)).Cast<FunKeyButton>().ToList().ForEach((y) =>
                         {
                             if (y.IsChecked)
@@ -1081,7 +1085,7 @@ namespace ConverterPC.pages
                         });
                         break;
                     case ControllerType.SW:
-                        var ns = (NS.NSController)comtroller;
+                        var ns = (NS.NSController)controller;
                         ns.main.Children.Cast<UIElement>().Where(x => x.GetType() == typeof(FunKeyButton)).Cast<FunKeyButton>().ToList().ForEach((y) =>
                         {
                             if (y.IsChecked)
@@ -1104,13 +1108,14 @@ namespace ConverterPC.pages
                 return;
             }
             var remapItem = (RemapItem)dataGridRow.DataContext;
-            var comtroller = remapSettings.main.Children.Cast<UIElement>().ToList().FirstOrDefault(x => x.GetType().BaseType == typeof(BaseGamepad));
-            if (comtroller != null)
+            var controller = remapSettings.main.Children.Cast<UIElement>().ToList().FirstOrDefault(x => x.GetType().BaseType == typeof(BaseGamepad));
+            if (controller != null)
             {
                 switch (remapSettings.ControllerType)
                 {
                     case ControllerType.XB:
-                        var xb = (XB.XBController)comtroller;                        xb.main.Children.Cast<UIElement>().Where(x => x.GetType() == typeof(FunKeyButton)).Cast<FunKeyButton>().ToList().ForEach((y) =>
+                        var xb = (XB.XBController)controller;
+                        xb.main.Children.Cast<UIElement>().Where(x => x.GetType() == typeof(FunKeyButton)).Cast<FunKeyButton>().ToList().ForEach((y) =>
                         {
                             if ((uint)(GamepadKeys)y.Tag == remapItem.KeyValue)
                             {
@@ -1122,7 +1127,7 @@ namespace ConverterPC.pages
                         });
                         break;
                     case ControllerType.PS:
-                        var ps = (PS.PSController)comtroller;
+                        var ps = (PS.PSController)controller;
                         ps.main.Children.Cast<UIElement>().Where(x => x.GetType() == typeof(FunKeyButton)).Cast<FunKeyButton>().ToList().ForEach((y) =>
                         {
                             if ((uint)(GamepadKeys)y.Tag == remapItem.KeyValue)
@@ -1135,7 +1140,7 @@ namespace ConverterPC.pages
                         });
                         break;
                     case ControllerType.SW:
-                        var ns = (NS.NSController)comtroller;
+                        var ns = (NS.NSController)controller;
                         ns.main.Children.Cast<UIElement>().Where(x => x.GetType() == typeof(FunKeyButton)).Cast<FunKeyButton>().ToList().ForEach((y) =>
                         {
                             if ((uint)(GamepadKeys)y.Tag == remapItem.KeyValue)
