@@ -617,47 +617,47 @@ namespace ConverterPC.viewmodels
             var propertyInfos = ConfigsCloneObject.GetType().GetProperties();
             foreach (var info in propertyInfos)
             {
-                var value1 = info.GetValue(ConfigsCloneObject);
-                var value2 = ConfigsOriginalObject.GetType().GetProperty(info.Name).GetValue(ConfigsOriginalObject);
+                var cloneValue = info.GetValue(ConfigsCloneObject);
+                var originalValue = ConfigsOriginalObject.GetType().GetProperty(info.Name).GetValue(ConfigsOriginalObject);
 
-                if (value1?.GetType() == typeof(List<TurboItem>))
+                if (cloneValue?.GetType() == typeof(List<TurboItem>))
                 {
-                    var temp1 = (List<TurboItem>)value1;
-                    var temp2 = (List<TurboItem>)value2;
-                    if (temp2 == null || temp1.Count != temp2.Count)
+                    var cloneList = (List<TurboItem>)cloneValue;
+                    var originalList = (List<TurboItem>)originalValue;
+                    if (originalList == null || cloneList.Count != originalList.Count)
                     {
                         isModified = true;
                         break;
                     }
-                    for (int i = 0; i < ((List<TurboItem>)value1).Count; i++)
+                    for (int i = 0; i < cloneList.Count; i++)
                     {
-                        if (!(((List<TurboItem>)value1)[i].KeyValue.Equals(((List<TurboItem>)value2)[i].KeyValue) &&
-                            ((List<TurboItem>)value1)[i].Speed.Equals(((List<TurboItem>)value2)[i].Speed)))
+                        if (!(cloneList[i].KeyValue.Equals(originalList[i].KeyValue) &&
+                            cloneList[i].Speed.Equals(originalList[i].Speed)))
                         {
                             isModified = true;
                             break;
                         }
                     }
                 }
-                else if (value1?.GetType() == typeof(List<RemapItem>))
+                else if (cloneValue?.GetType() == typeof(List<RemapItem>))
                 {
-                    var temp1 = (List<RemapItem>)value1;
-                    var temp2 = (List<RemapItem>)value2;
-                    if (temp2 == null || temp1.Count != temp2.Count)
+                    var cloneList = (List<RemapItem>)cloneValue;
+                    var originalList = (List<RemapItem>)originalValue;
+                    if (originalList == null || cloneList.Count != originalList.Count)
                     {
                         isModified = true;
                         break;
                     }
-                    for (int i = 0; i < ((List<RemapItem>)value1).Count; i++)
+                    for (int i = 0; i < cloneList.Count; i++)
                     {
-                        if (!(((List<RemapItem>)value1)[i].KeyValue.Equals(((List<RemapItem>)value2)[i].KeyValue) && ((List<RemapItem>)value1)[i].RemapKeys.Count == ((List<RemapItem>)value2)[i].RemapKeys.Count))
+                        if (!(cloneList[i].KeyValue.Equals(originalList[i].KeyValue) && cloneList[i].RemapKeys.Count == originalList[i].RemapKeys.Count))
                         {
                             isModified = true;
                             break;
                         }
-                        foreach (var key in ((List<RemapItem>)value1)[i].RemapKeys)
+                        foreach (var key in cloneList[i].RemapKeys)
                         {
-                            if (!((List<RemapItem>)value2)[i].RemapKeys.Contains(key))
+                            if (!originalList[i].RemapKeys.Contains(key))
                             {
                                 isModified = true;
                                 break;
@@ -665,38 +665,38 @@ namespace ConverterPC.viewmodels
                         }
                     }
                 }
-                else if (value1?.GetType() == typeof(List<MacroItem>))
+                else if (cloneValue?.GetType() == typeof(List<MacroItem>))
                 {
-                    var temp1 = (List<MacroItem>)value1;
-                    var temp2 = (List<MacroItem>)value2;
-                    if (temp2 == null || temp1.Count != temp2.Count)
+                    var cloneList = (List<MacroItem>)cloneValue;
+                    var originalList = (List<MacroItem>)originalValue;
+                    if (originalList == null || cloneList.Count != originalList.Count)
                     {
                         isModified = true;
                         break;
                     }
-                    for (int i = 0; i < ((List<MacroItem>)value1).Count; i++)
+                    for (int i = 0; i < cloneList.Count; i++)
                     {
-                        if (((List<MacroItem>)value1)[i].MacroKeys.Count != ((List<MacroItem>)value2)[i].MacroKeys.Count)
+                        if (cloneList[i].MacroKeys.Count != originalList[i].MacroKeys.Count)
                         {
                             isModified = true;
                             break;
                         }
-                        foreach (var key in ((List<MacroItem>)value1)[i].MacroKeys)
+                        foreach (var key in cloneList[i].MacroKeys)
                         {
-                            if (!((List<MacroItem>)value2)[i].MacroKeys.Contains(key))
+                            if (!originalList[i].MacroKeys.Contains(key))
                             {
                                 isModified = true;
                                 break;
                             }
                         }
-                        if (!(((List<MacroItem>)value1)[i].PressTime == ((List<MacroItem>)value2)[i].PressTime && ((List<MacroItem>)value1)[i].ReleaseTime == ((List<MacroItem>)value2)[i].ReleaseTime))
+                        if (!(cloneList[i].PressTime == originalList[i].PressTime && cloneList[i].ReleaseTime == originalList[i].ReleaseTime))
                         {
                             isModified = true;
                             break;
                         }
                     }
                 }
-                else if (!Equals(value1, value2))
+                else if (!Equals(cloneValue, originalValue))
                 {
                     isModified = true;
                     break;

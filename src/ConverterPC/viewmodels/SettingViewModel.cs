@@ -1024,108 +1024,108 @@ namespace ConverterPC.viewmodels
 
         public bool ExitSaveConfirm()
         {
-            bool IsConfigEqual = false;
+            bool isModified = false;
             foreach (PropertyInfo p in ConfigsCloneObject.GetType().GetProperties())
             {
-                object object01 = p.GetValue(ConfigsCloneObject);
-                object object02 = ConfigsOriginalObject.GetType().GetProperty(p.Name).GetValue(ConfigsOriginalObject);
+                object cloneValue = p.GetValue(ConfigsCloneObject);
+                object originalValue = ConfigsOriginalObject.GetType().GetProperty(p.Name).GetValue(ConfigsOriginalObject);
 
                 // Check if the properties are lists and compare their contents
-                if (object01?.GetType() == typeof(List<TurboItem>))
+                if (cloneValue?.GetType() == typeof(List<TurboItem>))
                 {
-                    List<TurboItem> list1 = (List<TurboItem>)object01;
-                    List<TurboItem> list2 = (List<TurboItem>)object02;
+                    List<TurboItem> cloneList = (List<TurboItem>)cloneValue;
+                    List<TurboItem> originalList = (List<TurboItem>)originalValue;
 
-                    if (list2 == null || list1.Count != list2.Count)
+                    if (originalList == null || cloneList.Count != originalList.Count)
                     {
-                        IsConfigEqual = true;
+                        isModified = true;
                         break;
                     }
 
-                    for (int i = 0; i < ((List<TurboItem>)object01).Count; i++)
+                    for (int i = 0; i < cloneList.Count; i++)
                     {
-                        if (!(((List<TurboItem>)object01)[i].KeyValue.Equals(((List<TurboItem>)object02)[i].KeyValue))
-                            || !((List<TurboItem>)object01)[i].Speed.Equals(((List<TurboItem>)object02)[i].Speed))
+                        if (!(cloneList[i].KeyValue.Equals(originalList[i].KeyValue))
+                            || !cloneList[i].Speed.Equals(originalList[i].Speed))
                         {
-                            IsConfigEqual = true;
+                            isModified = true;
                             break;
                         }
                     }
                 }
-                else if (object01?.GetType() == typeof(List<RemapItem>))
+                else if (cloneValue?.GetType() == typeof(List<RemapItem>))
                 {
-                    List<RemapItem> list1 = (List<RemapItem>)object01;
-                    List<RemapItem> list2 = (List<RemapItem>)object02;
+                    List<RemapItem> cloneList = (List<RemapItem>)cloneValue;
+                    List<RemapItem> originalList = (List<RemapItem>)originalValue;
 
-                    if (list2 == null || list1.Count != list2.Count)
+                    if (originalList == null || cloneList.Count != originalList.Count)
                     {
-                        IsConfigEqual = true;
+                        isModified = true;
                         break;
                     }
 
-                    for (int i = 0; i < ((List<RemapItem>)object01).Count; i++)
+                    for (int i = 0; i < cloneList.Count; i++)
                     {
-                        if (!(((List<RemapItem>)object01)[i].KeyValue.Equals(((List<RemapItem>)object02)[i].KeyValue))
-                            || ((List<RemapItem>)object01)[i].RemapKeys.Count != ((List<RemapItem>)object02)[i].RemapKeys.Count)
+                        if (!(cloneList[i].KeyValue.Equals(originalList[i].KeyValue))
+                            || cloneList[i].RemapKeys.Count != originalList[i].RemapKeys.Count)
                         {
-                            IsConfigEqual = true;
+                            isModified = true;
                             break;
                         }
 
-                        foreach (uint item in ((List<RemapItem>)object01)[i].RemapKeys)
+                        foreach (uint item in cloneList[i].RemapKeys)
                         {
-                            if (!((List<RemapItem>)object02)[i].RemapKeys.Contains(item))
+                            if (!originalList[i].RemapKeys.Contains(item))
                             {
-                                IsConfigEqual = true;
+                                isModified = true;
                                 break;
                             }
                         }
                     }
                 }
-                else if (object01?.GetType() == typeof(List<MacroItem>))
+                else if (cloneValue?.GetType() == typeof(List<MacroItem>))
                 {
-                    List<MacroItem> list1 = (List<MacroItem>)object01;
-                    List<MacroItem> list2 = (List<MacroItem>)object02;
+                    List<MacroItem> cloneList = (List<MacroItem>)cloneValue;
+                    List<MacroItem> originalList = (List<MacroItem>)originalValue;
 
-                    if (list2 == null || list1.Count != list2.Count)
+                    if (originalList == null || cloneList.Count != originalList.Count)
                     {
-                        IsConfigEqual = true;
+                        isModified = true;
                         break;
                     }
 
-                    for (int i = 0; i < ((List<MacroItem>)object01).Count; i++)
+                    for (int i = 0; i < cloneList.Count; i++)
                     {
-                        if (((List<MacroItem>)object01)[i].MacroKeys.Count != ((List<MacroItem>)object02)[i].MacroKeys.Count)
+                        if (cloneList[i].MacroKeys.Count != originalList[i].MacroKeys.Count)
                         {
-                            IsConfigEqual = true;
+                            isModified = true;
                             break;
                         }
 
-                        foreach (uint item in ((List<MacroItem>)object01)[i].MacroKeys)
+                        foreach (uint item in cloneList[i].MacroKeys)
                         {
-                            if (!((List<MacroItem>)object02)[i].MacroKeys.Contains(item))
+                            if (!originalList[i].MacroKeys.Contains(item))
                             {
-                                IsConfigEqual = true;
+                                isModified = true;
                                 break;
                             }
                         }
 
-                        if (!((List<MacroItem>)object01)[i].PressTime.Equals(((List<MacroItem>)object02)[i].PressTime)
-                            || !((List<MacroItem>)object01)[i].ReleaseTime.Equals(((List<MacroItem>)object02)[i].ReleaseTime))
+                        if (!cloneList[i].PressTime.Equals(originalList[i].PressTime)
+                            || !cloneList[i].ReleaseTime.Equals(originalList[i].ReleaseTime))
                         {
-                            IsConfigEqual = true;
+                            isModified = true;
                             break;
                         }
                     }
                 }
-                else if (!Equals(object01, object02))
+                else if (!Equals(cloneValue, originalValue))
                 {
-                    IsConfigEqual = true;
+                    isModified = true;
                     break;
                 }
             }
 
-            if (IsConfigEqual)
+            if (isModified)
             {
                 var confirm = MessageBox.Show(Resources.MsgText_SaveTip + " " + ConfigName + "?",
                         Resources.Title, MessageBoxButton.YesNoCancel, MessageBoxImage.Warning);
