@@ -739,7 +739,7 @@ namespace ConverterPC.viewmodels
             AnalogRightValue = Math.Round(analogR, 2);
             #endregion
             #region Enumerate Keys
-            var keyList = ((GamepadKeys[])Enum.GetValues(typeof(GamepadKeys))).Cast<GamepadKeys>().ToArray();
+            var keyList = Enum.GetValues(typeof(GamepadKeys)).Cast<GamepadKeys>().ToArray();
             #endregion
             #region Turbo 設定讀取
             if (ConfigsCloneObject.Turbo == null)
@@ -755,7 +755,7 @@ namespace ConverterPC.viewmodels
                 TurboItemCollection.Clear();
             }
 
-            int key1 = turboByte[0] + (turboByte[1] << 8) + (turboByte[2] << 16) + (turboByte[3] << 24);
+            int turboKeys = turboByte[0] + (turboByte[1] << 8) + (turboByte[2] << 16) + (turboByte[3] << 24);
             foreach (var keyName in keyList)
             {
                 switch (keyName)
@@ -767,10 +767,10 @@ namespace ConverterPC.viewmodels
                         continue;
 
                 }
-                if ((key1 & (int)keyName) == (int)keyName)
+                if ((turboKeys & (int)keyName) == (int)keyName)
                 {
                     var keyIndex = Convert.ToString((int)keyName, 2).Reverse().ToList().IndexOf('1');
-                    var temp3 = new TurboItem
+                    var turboItem = new TurboItem
                     {
                         Controller = (ControllerType)ConfigsCloneObject.ControllerType,
                         KeyValue = (uint)keyName,
@@ -784,8 +784,8 @@ namespace ConverterPC.viewmodels
                             DeleteTurboItem(item);
                         }
                     };
-                    ConfigsCloneObject.Turbo.Add(temp3);
-                    TurboItemCollection.Add(temp3);
+                    ConfigsCloneObject.Turbo.Add(turboItem);
+                    TurboItemCollection.Add(turboItem);
                 }
             }
             #endregion
@@ -811,28 +811,28 @@ namespace ConverterPC.viewmodels
                     continue;
                 if ((remapKeys[i] & (int)keyList[i]) != (int)keyList[i] || (remapKeys[i] & (~(int)keyList[i])) != 0)
                 {
-                    RemapItem temp4 = new RemapItem();
-                    temp4.Controller = (ControllerType)ConfigsCloneObject.ControllerType;
-                    if (temp4.RemapKeys == null)
-                        temp4.RemapKeys = new List<uint>();
-                    temp4.KeyValue = (uint)keyList[i];
+                    RemapItem remapItem = new RemapItem();
+                    remapItem.Controller = (ControllerType)ConfigsCloneObject.ControllerType;
+                    if (remapItem.RemapKeys == null)
+                        remapItem.RemapKeys = new List<uint>();
+                    remapItem.KeyValue = (uint)keyList[i];
                     foreach (var remapKey in keyList)
                     {
                         if ((remapKeys[i] & (int)remapKey) == (int)remapKey)
                         {
-                            temp4.RemapKeys.Add((uint)remapKey);
+                            remapItem.RemapKeys.Add((uint)remapKey);
                         }
                     }
-                    temp4.EditRemap = (item) =>
+                    remapItem.EditRemap = (item) =>
                     {
                         EditRemapItem(item);
                     };
-                    temp4.DeleteRemap = (item) =>
+                    remapItem.DeleteRemap = (item) =>
                     {
                         DeleteRemapItem(item);
                     };
-                    ConfigsCloneObject.Remap.Add(temp4);
-                    RemapItemCollection.Add(temp4);
+                    ConfigsCloneObject.Remap.Add(remapItem);
+                    RemapItemCollection.Add(remapItem);
                 }
             }
             #endregion
@@ -965,18 +965,18 @@ namespace ConverterPC.viewmodels
             byte[] macroByteArray = new byte[1344 - totalDataArray.Length];
             for (int i = 0; i < ConfigsCloneObject.Macro.Count; i++)
             {
-                var temp = ConfigsCloneObject.Macro[i];
-                uint key1 = (uint)temp.MacroKeys.Sum(k => (long)k);
-                macroByteArray[i * 8] = (byte)key1;
-                macroByteArray[i * 8 + 1] = (byte)(key1 >> 8);
-                macroByteArray[i * 8 + 2] = (byte)(key1 >> 16);
-                macroByteArray[i * 8 + 3] = (byte)(key1 >> 24);
+                var macro = ConfigsCloneObject.Macro[i];
+                uint macroKeys = (uint)macro.MacroKeys.Sum(k => (long)k);
+                macroByteArray[i * 8] = (byte)macroKeys;
+                macroByteArray[i * 8 + 1] = (byte)(macroKeys >> 8);
+                macroByteArray[i * 8 + 2] = (byte)(macroKeys >> 16);
+                macroByteArray[i * 8 + 3] = (byte)(macroKeys >> 24);
 
-                macroByteArray[i * 8 + 4] = (byte)temp.PressTime;
-                macroByteArray[i * 8 + 5] = (byte)(temp.PressTime >> 8);
+                macroByteArray[i * 8 + 4] = (byte)macro.PressTime;
+                macroByteArray[i * 8 + 5] = (byte)(macro.PressTime >> 8);
 
-                macroByteArray[i * 8 + 6] = (byte)temp.ReleaseTime;
-                macroByteArray[i * 8 + 7] = (byte)(temp.ReleaseTime >> 8);
+                macroByteArray[i * 8 + 6] = (byte)macro.ReleaseTime;
+                macroByteArray[i * 8 + 7] = (byte)(macro.ReleaseTime >> 8);
             }
             totalDataArray = totalDataArray.Concat(macroByteArray).ToArray();
             #endregion

@@ -1172,15 +1172,15 @@ namespace ConverterPC.viewmodels
             LTLockValue = (int)Math.Round(LockValueMapper.MapForward(basicConfigArray[20]) * 100);
             RTLockValue = (int)Math.Round(LockValueMapper.MapForward(basicConfigArray[21]) * 100);
 
-            var deadleft = Math.Ceiling(Convert.ToDouble(basicConfigArray[6] / 128.0) * 100) / 100;
-            var deadright = Math.Ceiling(Convert.ToDouble(basicConfigArray[7] / 128.0) * 100) / 100;
+            var deadleft = Math.Ceiling(basicConfigArray[6] / 128.0 * 100) / 100;
+            var deadright = Math.Ceiling(basicConfigArray[7] / 128.0 * 100) / 100;
             DeadLeftValue = deadleft;
             DeadRightValue = deadright;
 
-            var analogLeftValue = (double)((basicConfigArray[8] + (basicConfigArray[9] << 8) +
-                (basicConfigArray[10] << 16) + (basicConfigArray[11] << 24)) / 65536.0);
-            var analogRightValue = (double)((basicConfigArray[12] + (basicConfigArray[13] << 8) +
-                (basicConfigArray[14] << 16) + (basicConfigArray[15] << 24)) / 65536.0);
+            var analogLeftValue = (basicConfigArray[8] + (basicConfigArray[9] << 8) +
+                (basicConfigArray[10] << 16) + (basicConfigArray[11] << 24)) / 65536.0;
+            var analogRightValue = (basicConfigArray[12] + (basicConfigArray[13] << 8) +
+                (basicConfigArray[14] << 16) + (basicConfigArray[15] << 24)) / 65536.0;
 
             AnalogLeftValue = Math.Round(analogLeftValue, 2);
             AnalogRightValue = Math.Round(analogRightValue, 2);
@@ -1238,7 +1238,7 @@ namespace ConverterPC.viewmodels
 
             var remapTotalList = Enumerable.Range(0, remapArray.Length / 4).Select(i => remapArray.Skip(i * 4).Take(4).ToArray()).ToArray();
 
-            var remaoValueList = remapTotalList.Where(x => (Array.IndexOf(remapTotalList, x) != 0)) // remove ON_BOARD_KEY_UP
+            var remapValueList = remapTotalList.Where(x => (Array.IndexOf(remapTotalList, x) != 0)) // remove ON_BOARD_KEY_UP
                 .Where(x => (Array.IndexOf(remapTotalList, x) != 3)) // remove ON_BOARD_KEY_DOWN
                 .Where(x => (Array.IndexOf(remapTotalList, x) != 16)) // remove ON_BOARD_KEY_LEFT
                 .Where(x => (Array.IndexOf(remapTotalList, x) != 17)) // remove ON_BOARD_KEY_RIGHT
@@ -1255,8 +1255,8 @@ namespace ConverterPC.viewmodels
                     continue;
                 }
 
-                if (((remaoValueList[i] & (uint)keyEnums[i]) != (uint)keyEnums[i])
-                    || ((remaoValueList[i] & ~(uint)keyEnums[i]) != 0))
+                if (((remapValueList[i] & (uint)keyEnums[i]) != (uint)keyEnums[i])
+                    || ((remapValueList[i] & ~(uint)keyEnums[i]) != 0))
                 {
                     if ((ConfigsCloneObject.ControllerType == (int)ControllerType.X360 ||
                          ConfigsCloneObject.ControllerType == (int)ControllerType.XBOX) &&
@@ -1276,7 +1276,7 @@ namespace ConverterPC.viewmodels
 
                     foreach (var value in keyEnums)
                     {
-                        if ((remaoValueList[i] & (uint)value) == (uint)value)
+                        if ((remapValueList[i] & (uint)value) == (uint)value)
                         {
                             remapItem.RemapKeys.Add((uint)value);
                         }
@@ -1352,7 +1352,7 @@ namespace ConverterPC.viewmodels
 
         byte[] CombinData()
         {
-            var tempData = new byte[0];
+            var totalDataArray = new byte[0];
 
 
             var basicConfigArray = new byte[56];
@@ -1382,10 +1382,10 @@ namespace ConverterPC.viewmodels
             basicConfigArray[14] = (byte)((int)analogRight >> 16);
             basicConfigArray[15] = (byte)((int)analogRight >> 24);
 
-            basicConfigArray[20] = LockValueMapper.MapReverse((double)(LTLockValue / 100.0));
-            basicConfigArray[21] = LockValueMapper.MapReverse((double)(RTLockValue / 100.0));
+            basicConfigArray[20] = LockValueMapper.MapReverse(LTLockValue / 100.0);
+            basicConfigArray[21] = LockValueMapper.MapReverse(RTLockValue / 100.0);
 
-            tempData = tempData.Concat(basicConfigArray).ToArray();
+            totalDataArray = totalDataArray.Concat(basicConfigArray).ToArray();
 
             var turboConfigArray = new byte[56];
 
@@ -1404,7 +1404,7 @@ namespace ConverterPC.viewmodels
                 turboConfigArray[5 + index] = (byte)(turbo.Speed / 5);
             });
 
-            tempData = tempData.Concat(turboConfigArray).ToArray();
+            totalDataArray = totalDataArray.Concat(turboConfigArray).ToArray();
 
             var remapBytes = new byte[168];
             var remapItems = Enumerable.Range(0, remapBytes.Length / 4)
@@ -1431,7 +1431,7 @@ namespace ConverterPC.viewmodels
                 }
             }
 
-            tempData = tempData.Concat(remapBytes).ToArray();
+            totalDataArray = totalDataArray.Concat(remapBytes).ToArray();
 
             var macroHeadArray = new byte[56];
 
@@ -1441,9 +1441,9 @@ namespace ConverterPC.viewmodels
             macroHeadArray[3] = (byte)(ConfigsCloneObject.MacroTriggerKey >> 24);
             macroHeadArray[4] = ConfigsCloneObject.Macro.Count == 0 ? (byte)0 : (byte)((ConfigsCloneObject.Macro.Count) - 1);
 
-            tempData = tempData.Concat(macroHeadArray).ToArray();
+            totalDataArray = totalDataArray.Concat(macroHeadArray).ToArray();
 
-            var macroStepArray = new byte[1344 - tempData.Length];
+            var macroStepArray = new byte[1344 - totalDataArray.Length];
 
             for (int i = 0; i < ConfigsCloneObject.Macro.Count; i++)
             {
@@ -1461,9 +1461,9 @@ namespace ConverterPC.viewmodels
                 macroStepArray[i * 8 + 7] = (byte)(ConfigsCloneObject.Macro[i].ReleaseTime >> 8);
             }
 
-            tempData = tempData.Concat(macroStepArray).ToArray();
+            totalDataArray = totalDataArray.Concat(macroStepArray).ToArray();
 
-            return tempData;
+            return totalDataArray;
         }
 
         public void AskReadData()
