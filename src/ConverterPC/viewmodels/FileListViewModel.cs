@@ -96,29 +96,29 @@ namespace ConverterPC.viewmodels
         /// </summary>
         public ICommand ImportFileCommand => new CommandBase.RelayCommand((param) =>
         {
-            OpenFileDialog openFileFialog = new OpenFileDialog();
-            openFileFialog.Filter = "Support Files|*.trm;*.xml|Converter PC|*.xml|User Profile Settings|*.trm";
-            if (openFileFialog.ShowDialog() == false) return;
+            OpenFileDialog openFileDialog = new OpenFileDialog();
+            openFileDialog.Filter = "Support Files|*.trm;*.xml|Converter PC|*.xml|User Profile Settings|*.trm";
+            if (openFileDialog.ShowDialog() == false) return;
 
-            switch (Path.GetExtension(openFileFialog.FileName).Trim().ToLower())
+            switch (Path.GetExtension(openFileDialog.FileName).Trim().ToLower())
             {
                 case ".trm":
-                    ParseTRMFile(openFileFialog.FileName);
+                    ParseTRMFile(openFileDialog.FileName);
                     break;
 
                 case ".xml":
-                    Configs configs = SerializeClass.DeserializeFromXml<Configs>(openFileFialog.FileName);
+                    Configs configs = SerializeClass.DeserializeFromXml<Configs>(openFileDialog.FileName);
                     if (configs == null)
                     {
                         MessageBox.Show(Resources.MsgText_4, Resources.Title, MessageBoxButton.OK);
                     }
-                    else if (File.Exists($"Profiles/{Path.GetFileName(openFileFialog.FileName)}"))
+                    else if (File.Exists($"Profiles/{Path.GetFileName(openFileDialog.FileName)}"))
                     {
-                        MessageBox.Show($"{Path.GetFileNameWithoutExtension(openFileFialog.FileName)} {Resources.MsgText_1}", Resources.Title, MessageBoxButton.OK);
+                        MessageBox.Show($"{Path.GetFileNameWithoutExtension(openFileDialog.FileName)} {Resources.MsgText_1}", Resources.Title, MessageBoxButton.OK);
                     }
                     else
                     {
-                        File.Copy(openFileFialog.FileName, $"Profiles/{Path.GetFileName(openFileFialog.FileName)}");
+                        File.Copy(openFileDialog.FileName, $"Profiles/{Path.GetFileName(openFileDialog.FileName)}");
                     }
                     break;
             }
@@ -266,25 +266,25 @@ namespace ConverterPC.viewmodels
         /// </summary>
         void ParseTRMFile(string path)
         {
-            byte[] tarry = new byte[] { };
+            byte[] fileBytes = new byte[] { };
             using (FileStream fsOpen = new FileStream(path, FileMode.Open, FileAccess.Read))
             {
                 byte[] buffer = new byte[1024];
                 int num = 0;
                 while ((num = fsOpen.Read(buffer, 0, buffer.Length)) > 0)
                 {
-                    byte[] dataArry = new byte[num];
-                    Array.Copy(buffer, dataArry, num);
-                    tarry = tarry.Concat(dataArry).ToArray();
+                    byte[] readBytes = new byte[num];
+                    Array.Copy(buffer, readBytes, num);
+                    fileBytes = fileBytes.Concat(readBytes).ToArray();
                 }
 
                 fsOpen.Flush();
                 fsOpen.Close();
             }
 
-            byte[] turboArray = tarry.SubArray(56, 56);
-            byte[] remapArray = tarry.SubArray(112, 168);
-            byte[] macroArray = tarry.SubArray(280, 56);
+            byte[] turboArray = fileBytes.SubArray(56, 56);
+            byte[] remapArray = fileBytes.SubArray(112, 168);
+            byte[] macroArray = fileBytes.SubArray(280, 56);
 
             GamepadKeys[] keyArray = Enum.GetValues(typeof(GamepadKeys)).Cast<GamepadKeys>().ToArray();
             Configs config = new Configs();
@@ -327,7 +327,7 @@ namespace ConverterPC.viewmodels
             if (config.Macro == null) config.Macro = new List<MacroItem>();
             config.MacroTriggerKey = (uint)(macroArray[0] + (macroArray[1] << 8) + (macroArray[2] << 16) + (macroArray[3] << 24));
             int macroStepNum = macroArray[4] + 1;
-            byte[][] macroTotalList = tarry.SubArray(336, macroStepNum * 8).MacroStepArray();
+            byte[][] macroTotalList = fileBytes.SubArray(336, macroStepNum * 8).MacroStepArray();
             foreach (byte[] step in macroTotalList)
             {
                 uint key = (uint)(step[0] + (step[1] << 8) + (step[2] << 16) + (step[3] << 24));
