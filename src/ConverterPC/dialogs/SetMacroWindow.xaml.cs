@@ -30,17 +30,17 @@ namespace ConverterPC.dialogs
                 case ControllerType.XB:
                     DeviceBase.Dict_XB_KeyImage.Where(pair => !filterNoUseKeys.Contains(pair.Key))
                         .ToList()
-                        .ForEach(dict => dataKeyMapping.Add(new KeyNameImage() { Key = (uint)dict.Key, Name = DeviceBase.Dict_XB_KeyName[dict.Key], NormalImage = dict.Value[0], SelectedImage = dict.Value[1] }));
+                        .ForEach(dict => dataKeyMapping.Add(new KeyNameImage() { Key = (uint)dict.Key, Name = DeviceBase.Dict_XB_KeyName[dict.Key], NormalImage = dict.Value[(int)ImageIdx.normal], SelectedImage = dict.Value[(int)ImageIdx.selected] }));
                     break;
                 case ControllerType.PS:
                     DeviceBase.Dict_PS_KeyImage.Where(pair => !filterNoUseKeys.Contains(pair.Key))
                         .ToList()
-                        .ForEach(dict => dataKeyMapping.Add(new KeyNameImage() { Key = (uint)dict.Key, Name = DeviceBase.Dict_PS_KeyName[dict.Key], NormalImage = dict.Value[0], SelectedImage = dict.Value[1] }));
+                        .ForEach(dict => dataKeyMapping.Add(new KeyNameImage() { Key = (uint)dict.Key, Name = DeviceBase.Dict_PS_KeyName[dict.Key], NormalImage = dict.Value[(int)ImageIdx.normal], SelectedImage = dict.Value[(int)ImageIdx.selected] }));
                     break;
                 case ControllerType.SW:
                     DeviceBase.Dict_SW_KeyImage.Where(pair => !filterNoUseKeys.Contains(pair.Key))
                         .ToList()
-                        .ForEach(dict => dataKeyMapping.Add(new KeyNameImage() { Key = (uint)dict.Key, Name = DeviceBase.Dict_SW_KeyName[dict.Key], NormalImage = dict.Value[0], SelectedImage = dict.Value[1] }));
+                        .ForEach(dict => dataKeyMapping.Add(new KeyNameImage() { Key = (uint)dict.Key, Name = DeviceBase.Dict_SW_KeyName[dict.Key], NormalImage = dict.Value[(int)ImageIdx.normal], SelectedImage = dict.Value[(int)ImageIdx.selected] }));
                     break;
             }
             listKeyItems.ItemsSource = dataKeyMapping;

@@ -55,8 +55,8 @@ namespace ConverterPC.dialogs
                             {
                                 Key = (uint)pair.Key,
                                 Name = DeviceBase.Dict_XB_KeyName[pair.Key],
-                                NormalImage = pair.Value[0],
-                                SelectedImage = pair.Value[1]
+                                NormalImage = pair.Value[(int)ImageIdx.normal],
+                                SelectedImage = pair.Value[(int)ImageIdx.selected]
                             };
                             items.Add(keyNameImage);
 
@@ -81,8 +81,8 @@ namespace ConverterPC.dialogs
                             {
                                 Key = (uint)pair.Key,
                                 Name = DeviceBase.Dict_PS_KeyName[pair.Key],
-                                NormalImage = pair.Value[0],
-                                SelectedImage = pair.Value[1]
+                                NormalImage = pair.Value[(int)ImageIdx.normal],
+                                SelectedImage = pair.Value[(int)ImageIdx.selected]
                             };
                             items.Add(keyNameImage);
 
@@ -107,8 +107,8 @@ namespace ConverterPC.dialogs
                             {
                                 Key = (uint)pair.Key,
                                 Name = DeviceBase.Dict_SW_KeyName[pair.Key],
-                                NormalImage = pair.Value[0],
-                                SelectedImage = pair.Value[1]
+                                NormalImage = pair.Value[(int)ImageIdx.normal],
+                                SelectedImage = pair.Value[(int)ImageIdx.selected]
                             };
                             items.Add(keyNameImage);
 

@@ -94,8 +94,8 @@ namespace ConverterPC.dialogs
                             {
                                 Key = (uint)pair.Key,
                                 Name = DeviceBase.Dict_XB_KeyName[pair.Key],
-                                NormalImage = pair.Value[0],
-                                SelectedImage = pair.Value[1]
+                                NormalImage = pair.Value[(int)ImageIdx.normal],
+                                SelectedImage = pair.Value[(int)ImageIdx.selected]
                             });
                         });
                     break;
@@ -117,8 +117,8 @@ namespace ConverterPC.dialogs
                             {
                                 Key = (uint)pair.Key,
                                 Name = DeviceBase.Dict_PS_KeyName[pair.Key],
-                                NormalImage = pair.Value[0],
-                                SelectedImage = pair.Value[1]
+                                NormalImage = pair.Value[(int)ImageIdx.normal],
+                                SelectedImage = pair.Value[(int)ImageIdx.selected]
                             });
                         });
                     break;
@@ -140,8 +140,8 @@ namespace ConverterPC.dialogs
                             {
                                 Key = (uint)pair.Key,
                                 Name = DeviceBase.Dict_SW_KeyName[pair.Key],
-                                NormalImage = pair.Value[0],
-                                SelectedImage = pair.Value[1]
+                                NormalImage = pair.Value[(int)ImageIdx.normal],
+                                SelectedImage = pair.Value[(int)ImageIdx.selected]
                             });
                         });
                     break;

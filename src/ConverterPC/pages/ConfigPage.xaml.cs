@@ -357,8 +357,8 @@ namespace ConverterPC.pages
                         {
                             Key = (uint)pair.Key,
                             Name = DeviceBase.Dict_XB_KeyName[pair.Key],
-                            NormalImage = pair.Value[0],
-                            SelectedImage = pair.Value[1]
+                            NormalImage = pair.Value[(int)ImageIdx.normal],
+                            SelectedImage = pair.Value[(int)ImageIdx.selected]
                         });
                     });
                     break;
@@ -372,8 +372,8 @@ namespace ConverterPC.pages
                         {
                             Key = (uint)pair.Key,
                             Name = DeviceBase.Dict_PS_KeyName[pair.Key],
-                            NormalImage = pair.Value[0],
-                            SelectedImage = pair.Value[1]
+                            NormalImage = pair.Value[(int)ImageIdx.normal],
+                            SelectedImage = pair.Value[(int)ImageIdx.selected]
                         });
                     });
                     break;
@@ -387,8 +387,8 @@ namespace ConverterPC.pages
                         {
                             Key = (uint)pair.Key,
                             Name = DeviceBase.Dict_SW_KeyName[pair.Key],
-                            NormalImage = pair.Value[0],
-                            SelectedImage = pair.Value[1]
+                            NormalImage = pair.Value[(int)ImageIdx.normal],
+                            SelectedImage = pair.Value[(int)ImageIdx.selected]
                         });
                     });
                     break;
@@ -495,15 +495,15 @@ namespace ConverterPC.pages
             switch (macroItem.Controller)
             {
                 case ControllerType.XB:
-                    selectedImages = macroItem.MacroKeys.Select(x => DeviceBase.Dict_XB_KeyImage[(GamepadKeys)x][0]).ToList();                    
+                    selectedImages = macroItem.MacroKeys.Select(x => DeviceBase.Dict_XB_KeyImage[(GamepadKeys)x][(int)ImageIdx.normal]).ToList();                    
                     break;
 
                 case ControllerType.PS:
-                    selectedImages = macroItem.MacroKeys.Select(x => DeviceBase.Dict_PS_KeyImage[(GamepadKeys)x][0]).ToList();
+                    selectedImages = macroItem.MacroKeys.Select(x => DeviceBase.Dict_PS_KeyImage[(GamepadKeys)x][(int)ImageIdx.normal]).ToList();
                     break;
 
                 case ControllerType.SW:
-                    selectedImages = macroItem.MacroKeys.Select(x => DeviceBase.Dict_SW_KeyImage[(GamepadKeys)x][0]).ToList();
+                    selectedImages = macroItem.MacroKeys.Select(x => DeviceBase.Dict_SW_KeyImage[(GamepadKeys)x][(int)ImageIdx.normal]).ToList();
                     break;
             }
 

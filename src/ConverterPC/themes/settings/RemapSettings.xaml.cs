@@ -127,8 +127,8 @@ namespace ConverterPC.themes.settings
                         {
                             Key = (uint)pair.Key,
                             Name = DeviceBase.Dict_XB_KeyName[pair.Key],
-                            NormalImage = pair.Value[0],
-                            SelectedImage = pair.Value[1]
+                            NormalImage = pair.Value[(int)ImageIdx.normal],
+                            SelectedImage = pair.Value[(int)ImageIdx.selected]
                         };
                         items.Add(Item);
                     });
@@ -149,8 +149,8 @@ namespace ConverterPC.themes.settings
                         {
                             Key = (uint)pair.Key,
                             Name = DeviceBase.Dict_PS_KeyName[pair.Key],
-                            NormalImage = pair.Value[0],
-                            SelectedImage = pair.Value[1]
+                            NormalImage = pair.Value[(int)ImageIdx.normal],
+                            SelectedImage = pair.Value[(int)ImageIdx.selected]
                         };
                         items.Add(Item);
                     });
@@ -171,8 +171,8 @@ namespace ConverterPC.themes.settings
                         {
                             Key = (uint)pair.Key,
                             Name = DeviceBase.Dict_SW_KeyName[pair.Key],
-                            NormalImage = pair.Value[0],
-                            SelectedImage = pair.Value[1]
+                            NormalImage = pair.Value[(int)ImageIdx.normal],
+                            SelectedImage = pair.Value[(int)ImageIdx.selected]
                         };
                         items.Add(Item);
                     });

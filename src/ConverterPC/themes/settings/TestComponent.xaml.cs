@@ -76,7 +76,7 @@ namespace ConverterPC.themes.settings
                             DeviceBase.Dict_XB_KeyImage.Where(pair => !filterNoUseKeys.Contains(pair.Key)).ToList()
                                 .ForEach((pair) =>
                                 {
-                                    KeyNameImage item = new KeyNameImage() { Key = (uint)pair.Key, Name = DeviceBase.Dict_XB_KeyName[pair.Key], NormalImage = pair.Value[0], SelectedImage = pair.Value[1] };
+                                    KeyNameImage item = new KeyNameImage() { Key = (uint)pair.Key, Name = DeviceBase.Dict_XB_KeyName[pair.Key], NormalImage = pair.Value[(int)ImageIdx.normal], SelectedImage = pair.Value[(int)ImageIdx.selected] };
                                     items.Add(item);
                                 });
                         }
@@ -89,7 +89,7 @@ namespace ConverterPC.themes.settings
                             DeviceBase.Dict_PS_KeyImage.Where(pair => !filterNoUseKeys.Contains(pair.Key)).ToList()
                                 .ForEach((pair) =>
                                 {
-                                    KeyNameImage item = new KeyNameImage() { Key = (uint)pair.Key, Name = DeviceBase.Dict_PS_KeyName[pair.Key], NormalImage = pair.Value[0], SelectedImage = pair.Value[1] };
+                                    KeyNameImage item = new KeyNameImage() { Key = (uint)pair.Key, Name = DeviceBase.Dict_PS_KeyName[pair.Key], NormalImage = pair.Value[(int)ImageIdx.normal], SelectedImage = pair.Value[(int)ImageIdx.selected] };
                                     items.Add(item);
                                 });
                         }
@@ -102,7 +102,7 @@ namespace ConverterPC.themes.settings
                             DeviceBase.Dict_SW_KeyImage.Where(pair => !filterNoUseKeys.Contains(pair.Key)).ToList()
                                 .ForEach((pair) =>
                                 {
-                                    KeyNameImage item = new KeyNameImage() { Key = (uint)pair.Key, Name = DeviceBase.Dict_SW_KeyName[pair.Key], NormalImage = pair.Value[0], SelectedImage = pair.Value[1] };
+                                    KeyNameImage item = new KeyNameImage() { Key = (uint)pair.Key, Name = DeviceBase.Dict_SW_KeyName[pair.Key], NormalImage = pair.Value[(int)ImageIdx.normal], SelectedImage = pair.Value[(int)ImageIdx.selected] };
                                     items.Add(item);
                                 });
                         }
