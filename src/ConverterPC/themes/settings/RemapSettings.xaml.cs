@@ -385,42 +385,42 @@ namespace ConverterPC.themes.settings
                         switch ((GamepadKeys)item.Key)
                         {
                             case GamepadKeys.KEY_DPAD_UP:
-                                var t = (from x in listKeyItems.SelectedItems.Cast<KeyNameImage>()
-                                         where x.Key == 64u
+                                var down = (from x in listKeyItems.SelectedItems.Cast<KeyNameImage>()
+                                         where x.Key == (uint)GamepadKeys.KEY_DPAD_DOWN
                                          select x).FirstOrDefault();
-                                if (t != null)
+                                if (down != null)
                                 {
-                                    listKeyItems.SelectedItems.Remove(t);
+                                    listKeyItems.SelectedItems.Remove(down);
                                 }
                                 break;
 
                             case GamepadKeys.KEY_DPAD_DOWN:
-                                var u = (from x in listKeyItems.SelectedItems.Cast<KeyNameImage>()
-                                         where x.Key == 16u
+                                var up = (from x in listKeyItems.SelectedItems.Cast<KeyNameImage>()
+                                         where x.Key == (uint)GamepadKeys.KEY_DPAD_UP
                                          select x).FirstOrDefault();
-                                if (u != null)
+                                if (up != null)
                                 {
-                                    listKeyItems.SelectedItems.Remove(u);
+                                    listKeyItems.SelectedItems.Remove(up);
                                 }
                                 break;
 
                             case GamepadKeys.KEY_DPAD_LEFT:
-                                var v = (from x in listKeyItems.SelectedItems.Cast<KeyNameImage>()
-                                         where x.Key == 32u
+                                var right = (from x in listKeyItems.SelectedItems.Cast<KeyNameImage>()
+                                         where x.Key == (uint)GamepadKeys.KEY_DPAD_RIGHT
                                          select x).FirstOrDefault();
-                                if (v != null)
+                                if (right != null)
                                 {
-                                    listKeyItems.SelectedItems.Remove(v);
+                                    listKeyItems.SelectedItems.Remove(right);
                                 }
                                 break;
 
                             case GamepadKeys.KEY_DPAD_RIGHT:
-                                var w = (from x in listKeyItems.SelectedItems.Cast<KeyNameImage>()
-                                         where x.Key == 128u
+                                var left = (from x in listKeyItems.SelectedItems.Cast<KeyNameImage>()
+                                         where x.Key == (uint)GamepadKeys.KEY_DPAD_LEFT
                                          select x).FirstOrDefault();
-                                if (w != null)
+                                if (left != null)
                                 {
-                                    listKeyItems.SelectedItems.Remove(w);
+                                    listKeyItems.SelectedItems.Remove(left);
                                 }
                                 break;
                         }
