@@ -832,13 +832,13 @@ namespace ConverterPC.pages
                 {
                     settingVm.TurboItemCollection = new ObservableCollection<TurboItem>();
                 }
-                var turboItem = settingVm.TurboItemCollection.FirstOrDefault(x => x.KeyValue == (uint)e.key);
+                var turboItem = settingVm.TurboItemCollection.FirstOrDefault(x => x.KeyValue == (uint)e.Key);
                 if (turboItem == null)
                 {
                     var newTurboItem = new TurboItem()
                     {
                         Controller = turboSettings.ControllerType,
-                        KeyValue = (uint)e.key,
+                        KeyValue = (uint)e.Key,
                         Speed = (int)e.SpeedValue,
                         DeleteTurbo = (obj) =>
                         {
@@ -855,7 +855,7 @@ namespace ConverterPC.pages
             }
             else
             {
-                var turboItem = settingVm.TurboItemCollection?.FirstOrDefault(x => x.KeyValue == (uint)e.key);
+                var turboItem = settingVm.TurboItemCollection?.FirstOrDefault(x => x.KeyValue == (uint)e.Key);
                 if (turboItem != null)
                 {
                     turboSettings.SliderSpeed.Value = 10;

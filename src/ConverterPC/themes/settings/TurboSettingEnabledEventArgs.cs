@@ -5,14 +5,14 @@ namespace ConverterPC.themes.settings
 {
     public class TurboSettingEnabledEventArgs : RoutedEventArgs
     {
-        public GamepadKeys key { get; set; }
+        public GamepadKeys Key { get; set; }
         public bool IsKeyClicked { get; set; }
         public bool IsEnabled { get; set; }
         public double SpeedValue { get; set; }
 
         public TurboSettingEnabledEventArgs(RoutedEvent routedEvent, GamepadKeys key, bool IsKeyClicked, bool IsEnabled, double SpeedValue) : base(routedEvent)
         {
-            this.key = key;
+            this.Key = key;
             this.IsKeyClicked = IsKeyClicked;
             this.IsEnabled = IsEnabled;
             this.SpeedValue = SpeedValue;
