@@ -386,8 +386,8 @@ namespace ConverterPC.themes.settings
                         {
                             case GamepadKeys.KEY_DPAD_UP:
                                 var down = (from x in listKeyItems.SelectedItems.Cast<KeyNameImage>()
-                                         where x.Key == (uint)GamepadKeys.KEY_DPAD_DOWN
-                                         select x).FirstOrDefault();
+                                            where x.Key == (uint)GamepadKeys.KEY_DPAD_DOWN
+                                            select x).FirstOrDefault();
                                 if (down != null)
                                 {
                                     listKeyItems.SelectedItems.Remove(down);
@@ -396,8 +396,8 @@ namespace ConverterPC.themes.settings
 
                             case GamepadKeys.KEY_DPAD_DOWN:
                                 var up = (from x in listKeyItems.SelectedItems.Cast<KeyNameImage>()
-                                         where x.Key == (uint)GamepadKeys.KEY_DPAD_UP
-                                         select x).FirstOrDefault();
+                                          where x.Key == (uint)GamepadKeys.KEY_DPAD_UP
+                                          select x).FirstOrDefault();
                                 if (up != null)
                                 {
                                     listKeyItems.SelectedItems.Remove(up);
@@ -406,8 +406,8 @@ namespace ConverterPC.themes.settings
 
                             case GamepadKeys.KEY_DPAD_LEFT:
                                 var right = (from x in listKeyItems.SelectedItems.Cast<KeyNameImage>()
-                                         where x.Key == (uint)GamepadKeys.KEY_DPAD_RIGHT
-                                         select x).FirstOrDefault();
+                                             where x.Key == (uint)GamepadKeys.KEY_DPAD_RIGHT
+                                             select x).FirstOrDefault();
                                 if (right != null)
                                 {
                                     listKeyItems.SelectedItems.Remove(right);
@@ -416,8 +416,8 @@ namespace ConverterPC.themes.settings
 
                             case GamepadKeys.KEY_DPAD_RIGHT:
                                 var left = (from x in listKeyItems.SelectedItems.Cast<KeyNameImage>()
-                                         where x.Key == (uint)GamepadKeys.KEY_DPAD_LEFT
-                                         select x).FirstOrDefault();
+                                            where x.Key == (uint)GamepadKeys.KEY_DPAD_LEFT
+                                            select x).FirstOrDefault();
                                 if (left != null)
                                 {
                                     listKeyItems.SelectedItems.Remove(left);
